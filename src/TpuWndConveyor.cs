@@ -9,7 +9,6 @@ using DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem;
 
 using DRAVEVIO.Robotics.Paint.TPU.Controls;
 using DRAVEVIO.Robotics.Paint.TPU.Screens.Paint.Base;
-using DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase;
 
 namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 {

@@ -20,6 +20,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 	using Conveyor = DRAVEVIO.Robotics.Paint.Controller.IRC5.Paint.Conveyor;
 	using Attribute = DRAVEVIO.Robotics.Paint.Controller.IRC5.Configuration.Attribute;
 	using Convert = DRAVEVIO.Robotics.Paint.Convert.Convert;
+	using Device = ici.ips.Device;
 
 	public class TpuWndConveyorConfigure : TpuWindowBasePaint
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using DRAVEVIO.Robotics.Paint.Configuration.IRC5;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5.Motion;
 using DRAVEVIO.Robotics.Paint.Convert;
 using DRAVEVIO.Robotics.Paint.IPS.Util;

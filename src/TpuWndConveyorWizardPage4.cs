@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.Paint.Configuration.IRC5;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5.Motion;
 using DRAVEVIO.Robotics.Paint.Convert;
 using DRAVEVIO.Robotics.Paint.Logging;
