@@ -78,6 +78,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 
             // UpdatePropertyGrid writes Children[0..2] of Items[0] as X, Y and Z, so this item
             // order must be kept.
+            tpuPropertyGrid.Items.Clear();
             tpuPropertyGrid.Items.Add(new TpuPropertyItem(GetString("TxtPosition"), "", ""));
             tpuPropertyGrid.Items[0].Expanded = true;
             tpuPropertyGrid.Items[0].Children.Add(new TpuPropertyItem(GetString("X"), "-", GetString("mm")));

@@ -145,6 +145,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 		{
 			base.TpuActivate();
 			
+			tpuPropertyGrid.Items.Clear();
 			tpuPropertyGrid.Items.Add(new TpuPropertyItem(this.GetString("TxtPosition"), "", ""));
 			tpuPropertyGrid.Items[0].Expanded = true;
 			tpuPropertyGrid.Items[0].Children.Add(new TpuPropertyItem("X", "-", "mm"));

@@ -70,8 +70,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 		{
 			base.TpuActivate();
 			
-			// Rows are appended on every TpuActivate, and the grid code always writes into
-			// Items[0], so only the first position row receives values.
+			tpuPropertyGrid.Items.Clear();
 			tpuPropertyGrid.Items.Add(new TpuPropertyItem(this.GetString("TxtPosition"), "", ""));
 			tpuPropertyGrid.Items[0].Expanded = true;
 			tpuPropertyGrid.Items[0].Children.Add(new TpuPropertyItem("X", "-", "mm"));

@@ -48,14 +48,14 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
         {
             get
             {
-                return this.bTranslationInclude;
+                return this.bRotationInclude;
             }
         }
         public bool SetTranslation
         {
             get
             {
-                return this.bRotationInclude;
+                return this.bTranslationInclude;
             }
         }
         public bool RobotBase
