@@ -10,7 +10,7 @@ namespace Tests
 {
     public class ScreenTests
     {
-        private static TpuGrid OpenGrid(Host host, out TpuWndConveyorConfigure window)
+        internal static TpuGrid OpenGrid(Host host, out TpuWndConveyorConfigure window)
         {
             TpuWndConveyorConfigure opened = Example.Program.OpenConfiguration(host.Frame);
             TpuGrid grid = Host.Find<TpuGrid>(opened, "gridData");
