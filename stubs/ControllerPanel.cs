@@ -1,6 +1,7 @@
 // Stand-in for the robot controller's own panel (part of the controller stand-in): the user sets the
 // TCP, the active conveyor's encoder count and its three signals here.
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5.Motion;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5.Paint;
@@ -24,14 +25,16 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5
                 Label label = new Label();
                 label.SetBounds(10, 10 + i * 30, 110, 24);
                 label.Text = Names[i];
-                NumericUpDown field = new NumericUpDown();
+                TextBox field = new TextBox();
                 field.SetBounds(120, 10 + i * 30, 130, 24);
-                field.Minimum = -1000000000;
-                field.Maximum = 1000000000;
-                field.DecimalPlaces = i < 3 ? 1 : 0;
-                field.Value = (decimal)Read(i);
+                field.Text = Read(i).ToString(CultureInfo.InvariantCulture);
                 int index = i;
-                field.ValueChanged += delegate { Write(index, (double)field.Value); };
+                field.TextChanged += delegate
+                {
+                    double value;
+                    if (double.TryParse(field.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                        Write(index, value);
+                };
                 Controls.Add(label);
                 Controls.Add(field);
             }

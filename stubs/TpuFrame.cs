@@ -93,6 +93,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU
             popup.Location = new Point((ViewSize.Width - popup.Width) / 2, (AreaHeight - popup.Height) / 2);
             Controls.Add(popup);
             popup.BringToFront();
+            popup.SelectNextControl(null, true, true, true, true);
         }
 
         /// <summary>Removes the popup; the owner's TpuPopupFinished runs when the user accepted it.</summary>
