@@ -28,14 +28,13 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Controls
         /// <summary>The window that showed the popup.</summary>
         internal TpuWindowBase HostOwner { get; set; }
 
-        protected Button AddButton(string text, int index, EventHandler click)
+        protected void AddButton(string text, int index, EventHandler click)
         {
             Button button = new Button();
             button.Text = text;
             button.SetBounds(Width - 86 * (index + 1), Height - 34, 80, 26);
             button.Click += click;
             Controls.Add(button);
-            return button;
         }
 
         /// <summary>Takes the popup away; finished tells that the user accepted it.</summary>
