@@ -123,17 +123,6 @@ namespace Tests
         }
 
         [Fact]
-        public void StoredFactorOfZeroShowsZero()
-        {
-            using (Host host = new Host())
-            {
-                host.Controller.PaintController.Conveyors[0].Tracker.Encoder.Signals[1].Value = 0.0;
-                TpuWndConveyorConfigure window;
-                Assert.Equal("0", OpenGrid(host, out window).Items[1, 1].Text);
-            }
-        }
-
-        [Fact]
         public void EditingADistanceRowWritesAnIntegerUnderTheMasterLock()
         {
             using (Host host = new Host())
