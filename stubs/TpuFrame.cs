@@ -76,7 +76,6 @@ namespace DRAVEVIO.Robotics.Paint.TPU
             window.Menu.SetBounds(0, AreaHeight, ViewSize.Width, 28);
             Controls.Add(window);
             Controls.Add(window.Menu);
-            window.CreateControl();
             window.HostShow();
         }
 
