@@ -79,7 +79,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 				}
 				else
 				{
-					m_TpuWndWizard.TpuShowPopup(new TpuPopupMessage(this.GetString("TrackerNotFound"), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
+					m_TpuWndWizard.TpuShowPopup(new TpuPopupMessage(string.Format(this.GetString("TrackerNotFound"), Conveyor.Name), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
 				}
 			}
 			catch (Exception e)

@@ -204,8 +204,18 @@ namespace Tests
         public void ModPosWithoutTrackerShowsItsPopup()
         {
             Measure();
-            m_Host.Controller.PaintController.ActiveConveyor.Tracker = null;
+            DRAVEVIO.Robotics.Paint.Controller.IRC5.Paint.Conveyor conveyor = m_Host.Controller.PaintController.ActiveConveyor;
+            DRAVEVIO.Robotics.Paint.PIB.ConveyorTracker tracker = conveyor.Tracker;
+            conveyor.Tracker = null;
             Press("Next");
+            Host.Click(Host.Find<TpuButton>(Page, "btnModPos"));
+            Assert.Equal("Tracker of conveyor CNV1 not found.", Popup());
+
+            Host.Click(m_View.Controls.OfType<TpuPopupMessage>().Single().Controls.OfType<Button>().Single(b => b.Text == "OK"));
+            conveyor.Tracker = tracker;
+            Teach(100, 200, 300, 0);
+            Press("Next");
+            conveyor.Tracker = null;
             Host.Click(Host.Find<TpuButton>(Page, "btnModPos"));
             Assert.Equal("Tracker of conveyor CNV1 not found.", Popup());
         }
