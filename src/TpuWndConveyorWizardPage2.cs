@@ -127,16 +127,17 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
                 // using its active tool in wobj0. If no unit is found, the previous positions are
                 // kept.
                 MechanicalUnit mechanicalUnit = TPU.Controller.GetController().Motion.GetMechanicalUnit(TPU.Controller.GetController().Motion.Jogging.MechanicalUnit);
+                Transformation transWorld = _transWorld, transBase = _transBase;
                 if (mechanicalUnit != null)
                 {
-                    _transWorld = mechanicalUnit.GetPosition(CoordinateSystem.World, "wobj0", mechanicalUnit.Tool);
-                    _transBase = mechanicalUnit.GetPosition(CoordinateSystem.Base, "wobj0", mechanicalUnit.Tool);
+                    transWorld = mechanicalUnit.GetPosition(CoordinateSystem.World, "wobj0", mechanicalUnit.Tool);
+                    transBase = mechanicalUnit.GetPosition(CoordinateSystem.Base, "wobj0", mechanicalUnit.Tool);
                 }
 
                 // Resolve Accumulator
                 ConveyorTracker tracker = Conveyor.Tracker;
                 // Each missing link (tracker, encoder device, "Accu" signal) shows a popup and
-                // keeps the previous accumulator value.
+                // keeps the previous position and accumulator value.
                 if (tracker != null)
                 {
                     Device device = tracker.Encoder;
@@ -146,8 +147,10 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
                         if (sig != null)
                         {
                             m_TwoPhaseEncoderAccu = (double)sig.Value;
-                            // The grid and Next are refreshed only here. A position read without
-                            // an accumulator reading therefore leaves Next unchanged.
+                            _transWorld = transWorld;
+                            _transBase = transBase;
+                            // The position, the grid and Next are updated only here, together
+                            // with the accumulator reading.
                             UpdatePropertyGrid();
                         }
                         else

@@ -40,16 +40,16 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 					return;
 				}
 				MechanicalUnit mu = TpuController.GetController().Motion.GetMechanicalUnit(TpuController.GetController().Motion.Jogging.MechanicalUnit);
+				Transformation transWorld = _transWorld, transBase = _transBase;
 				if (mu != null)
 				{
-					_transWorld = mu.GetPosition(CoordinateSystem.Wobj, "wobj0", mu.Tool);
-					_transBase = mu.GetPosition(CoordinateSystem.Base, "wobj0", mu.Tool);
+					transWorld = mu.GetPosition(CoordinateSystem.Wobj, "wobj0", mu.Tool);
+					transBase = mu.GetPosition(CoordinateSystem.Base, "wobj0", mu.Tool);
 				}
 
-				// The position is stored before the tracker is checked, but the grid and the Next
-				// button are refreshed only when the "Accu" signal is found. If a lookup fails, a
-				// popup names the missing tracker, sensor or encoder and Next keeps its previous
-				// state.
+				// The position is stored together with the count, and the grid and the Next button
+				// are refreshed, only when the "Accu" signal is found. If a lookup fails, a popup
+				// names the missing tracker, sensor or encoder and the earlier capture is kept.
 				PIB.ConveyorTracker tracker = Conveyor.Tracker;
 				if (tracker != null)
 				{
@@ -60,9 +60,11 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 						if (accu != null)
 						{
 							// The cast to double assumes Value holds a boxed double; any other
-							// boxed type throws, the exception is logged, and the count keeps its
-							// old value.
+							// boxed type throws, the exception is logged, and the count and the
+							// position keep their old values.
 							m_TwoPhaseEncoderAccu = (double)accu.Value;
+							_transWorld = transWorld;
+							_transBase = transBase;
 							UpdatePropertyGrid();
 						}
 						else

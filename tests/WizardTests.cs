@@ -72,6 +72,11 @@ namespace Tests
             return popup == null ? null : popup.Controls.OfType<Label>().Last().Text;
         }
 
+        private void AnswerOk()
+        {
+            Host.Click(m_View.Controls.OfType<TpuPopupMessage>().Single().Controls.OfType<Button>().Single(b => b.Text == "OK"));
+        }
+
         private void Finish()
         {
             Press("Next");
@@ -200,24 +205,39 @@ namespace Tests
             Assert.Equal("0", Robot.GetValue("base_frame_pos_x"));
         }
 
-        [Fact]
-        public void ModPosWithoutTrackerShowsItsPopup()
+        /// <summary>Takes the tracker away, moves the TCP and presses ModPos; answers the popup with OK.</summary>
+        private string ModPosWithoutTracker(double y)
         {
-            Measure();
             DRAVEVIO.Robotics.Paint.Controller.IRC5.Paint.Conveyor conveyor = m_Host.Controller.PaintController.ActiveConveyor;
             DRAVEVIO.Robotics.Paint.PIB.ConveyorTracker tracker = conveyor.Tracker;
             conveyor.Tracker = null;
-            Press("Next");
+            m_Host.Controller.Motion.GetMechanicalUnit("ROB_1").Tcp.SetFrom(new Vector(100, y, 300));
             Host.Click(Host.Find<TpuButton>(Page, "btnModPos"));
-            Assert.Equal("Tracker of conveyor CNV1 not found.", Popup());
-
-            Host.Click(m_View.Controls.OfType<TpuPopupMessage>().Single().Controls.OfType<Button>().Single(b => b.Text == "OK"));
+            string text = Popup();
+            AnswerOk();
             conveyor.Tracker = tracker;
-            Teach(100, 200, 300, 0);
+            return text;
+        }
+
+        [Fact]
+        public void ModPosWithoutTrackerShowsItsPopupAndKeepsTheTaughtPoint()
+        {
+            Measure();
             Press("Next");
-            conveyor.Tracker = null;
-            Host.Click(Host.Find<TpuButton>(Page, "btnModPos"));
-            Assert.Equal("Tracker of conveyor CNV1 not found.", Popup());
+            Assert.Equal("Tracker of conveyor CNV1 not found.", ModPosWithoutTracker(200));
+            Press("Back");
+            Press("Next");
+            Assert.False(m_Wizard.Menu.GetItem("Next").Enabled);
+
+            Teach(100, 200, 300, 0);
+            ModPosWithoutTracker(100);
+            Press("Next");
+            Teach(100, 450, 300, 10000);
+            Assert.Equal("Tracker of conveyor CNV1 not found.", ModPosWithoutTracker(700));
+            Press("Next");
+            Teach(-400, 200, 300, 10000);
+            Press("Next");
+            Assert.Equal("40000", Host.Find<TpuPropertyGrid>(Page, "tpuPropertyGrid").Items[0].Value);
         }
     }
 }
