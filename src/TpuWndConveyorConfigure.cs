@@ -402,7 +402,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 			}
 			
 			// Translation and rotation can each be chosen separately; the master lock is requested
-			// before writing and released once at the end, whichever branches ran.
+			// before writing and released once at the end, whichever branches ran, or before an
+			// early return.
 			if (page5.SetTranslation)
 			{
 				if (!Controller.Configuration.IsMaster)
@@ -414,6 +415,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 					DRAVEVIO.Robotics.Paint.Controller.IRC5.Configuration.Attribute attributeAx7 = WizardHelper.GetConfigurationAttribute(typeSingle, WizardHelper.GetBaseFrameCoordinatedBy(attributeRob));
 					if (attributeAx7 == null)
 					{
+						if (Controller.Configuration.IsMaster)
+							Controller.Configuration.ReleaseMaster();
 						this.Invoke(new Handler(TpuHideMessage));
 						Logging.Log.Msg(Logging.Log.Severity.Warning, this.GetType().ToString()+"attributeAx7 == null" );
 						this.BeginInvoke(new Handler<string>(ShowPopupError), new object[]{GetString("ErrorActivatingParameters")});

@@ -156,6 +156,12 @@ namespace Tests
         public void RobotTranslationGoesToTheCoordinatingAxis()
         {
             Robot.Set("base_frame_coordinated", "TRACK");
+            RunToResult(450, 10000);
+            Press("Next");
+            Assert.Equal("Error activating the parameters.", Popup());
+            Assert.False(m_Host.Controller.Configuration.IsMaster);
+            AnswerOk();
+
             CfgAttribute track = m_Host.Controller.Configuration.Instance("MOC", "SINGLE", "TRACK");
             RunToResult(450, 10000);
             Finish();
