@@ -230,7 +230,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 				{
 					EditParameter editParameter = gridData.Items[1,row].Tag as EditParameter;
 					// The typed value is converted to controller units before saving; the cell is
-					// then redrawn from the stored value, so it shows what was actually kept.
+					// then redrawn from the stored value, so it shows what was actually kept. A
+					// failed save puts the stored value back and says so.
+					object stored = editParameter.Value;
 					editParameter.Value = ToMmPerCount(editParameter, value);
 					if (parameters.Save())
 					{
@@ -238,6 +240,11 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 							TpuShowMessage(GetString("ParameterChangedAndActivated"), enumIndicatorType.Ok);
 						else
 							TpuShowMessage(GetString("ErrorActivatingParameters"), enumIndicatorType.Error);
+					}
+					else
+					{
+						editParameter.Value = stored;
+						TpuShowMessage(GetString("ErrorActivatingParameters"), enumIndicatorType.Error);
 					}
 
 					gridData.Items[1,row].Text = Convert.ToString(ToCountsPerMeter(editParameter));
