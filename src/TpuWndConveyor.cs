@@ -208,6 +208,10 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
             {
                 components.Dispose();
             }
+            if (disposing && (m_ImageList != null))
+            {
+                m_ImageList.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -602,8 +602,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 							if (parameter.Parameter != null && parameter.Parameter.Owner != null && parameter.Parameter.Owner.Name.Equals(conveyor.Tracker.Name, StringComparison.OrdinalIgnoreCase) )
 							{
 								bFound = true;
-								// All sets of the device are added, not only the matching one; the
-								// outer loop still goes on to later devices.
+								// All sets of the device are added, not only the matching one.
 								list.AddRange(lstEditParameters);
 								break;
 							}
@@ -611,7 +610,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 						if (bFound)
 							break;
 					}
-
+					if (bFound)
+						break;
 				}
 				return list;
 			}

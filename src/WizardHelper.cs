@@ -295,7 +295,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
             {
                 transformation.Rotation.SetFrom(matrix);
             }
-            // The origin of the frame is placed at the first taught point.
+            // The origin of the frame is placed at the first taught point. For the robot base
+            // frame it is negated: the robot base as seen from that point, with the conveyor
+            // frame set to zero.
             transformation.Translation.SetFrom(p1);
             return transformation;
         }
