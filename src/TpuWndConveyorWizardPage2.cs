@@ -178,7 +178,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
         /// <summary>
         /// Clean up any resources being used.
         /// </summary>
-        /// <param name="disposing">true if managed resourcesChoices should be disposed; otherwise, false.</param>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
