@@ -52,14 +52,14 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 				// Returns false when the wizard menu has no "Next" item, so callers see a missing
 				// button as disabled. This reads TpuWndWizard, which is null until Activate has
 				// run.
-				TpuShortcutBar.TpuShortcut item = ((TpuWndWizard)TpuWndWizard).Menu.GetItem("Next");
+				TpuShortcutBar.TpuShortcut item = TpuWndWizard.Menu.GetItem("Next");
 				return (item != null && item.Enabled);
 			}
 			set 
 			{
 				// A missing "Next" item is ignored silently; Invalidate repaints the shortcut so
 				// the new enabled state shows at once.
-				TpuShortcutBar.TpuShortcut item = ((TpuWndWizard)TpuWndWizard).Menu.GetItem("Next");
+				TpuShortcutBar.TpuShortcut item = TpuWndWizard.Menu.GetItem("Next");
 				if (item != null) 
 				{
 					item.Enabled = value;
