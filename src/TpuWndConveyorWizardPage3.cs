@@ -69,19 +69,19 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 						}
 						else
 						{
-							// These popups go through m_TpuWndWizard, which is null until Activate
+							// These popups go through TpuWndWizard, which is null until Activate
 							// has run on this page.
-							m_TpuWndWizard.TpuShowPopup(new TpuPopupMessage(string.Format(this.GetString("EncoderNotFound"), encoder.Name), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
+							TpuWndWizard.TpuShowPopup(new TpuPopupMessage(string.Format(this.GetString("EncoderNotFound"), encoder.Name), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
 						}
 					}
 					else
 					{
-						m_TpuWndWizard.TpuShowPopup(new TpuPopupMessage(string.Format(this.GetString("SensorNotFound"), tracker.Name), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
+						TpuWndWizard.TpuShowPopup(new TpuPopupMessage(string.Format(this.GetString("SensorNotFound"), tracker.Name), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
 					}
 				}
 				else
 				{
-					m_TpuWndWizard.TpuShowPopup(new TpuPopupMessage(string.Format(this.GetString("TrackerNotFound"), Conveyor.Name), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
+					TpuWndWizard.TpuShowPopup(new TpuPopupMessage(string.Format(this.GetString("TrackerNotFound"), Conveyor.Name), Screens.MessageBox.Buttons.TNT_OK | Screens.MessageBox.Buttons.TNT_CANCEL, Screens.MessageBox.Buttons.TNT_CANCEL));
 				}
 			}
 			catch (Exception e)
@@ -94,7 +94,6 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 		private System.ComponentModel.IContainer components = null;
 		private Transformation _transWorld;
 		private Transformation _transBase;
-		private TpuWndWizard m_TpuWndWizard;
 		private TpuTextBox tbDescription;
 		private TpuLabel lblTitle;
 		private TpuButton btnModPos;
@@ -134,7 +133,6 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 		public override void Activate(TpuWndWizard wizard)
 		{
 			base.Activate(wizard);
-			m_TpuWndWizard = wizard;
 			// Next stays disabled until a world position has been captured on this page.
 			if (TransWorld == null) 
 			{

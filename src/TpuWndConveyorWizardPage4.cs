@@ -15,7 +15,6 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 	{
 		private Transformation _transWorld;
 		private Transformation _transBase;
-		private TpuWndWizard m_TpuWndWizard;
 		private System.ComponentModel.IContainer components = null;
 		private TpuTextBox tbDescription;
 		private TpuLabel lblTitle;
@@ -56,7 +55,6 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 		public override void Activate(TpuWndWizard wizard) 
 		{
 			base.Activate(wizard);
-			m_TpuWndWizard = wizard;
 			// Next is only forced off while no position exists; once captured, UpdatePropertyGrid
 			// decides, so returning to this page keeps Next enabled.
 			if (TransWorld == null) 
