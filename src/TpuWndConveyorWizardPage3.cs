@@ -35,8 +35,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 			{
 				if (InvokeRequired)
 				{
-					EventHandler<TpuButton, TpuKeyEventArgs> d = new EventHandler<TpuButton, TpuKeyEventArgs>(btnModPos_OnEnter);
-					BeginInvoke(d, new object[] { sender, value });
+					BeginInvoke(new EventHandler<TpuButton, TpuKeyEventArgs>(btnModPos_OnEnter), new object[] { sender, value });
 					return;
 				}
 				MechanicalUnit mu = TpuController.GetController().Motion.GetMechanicalUnit(TpuController.GetController().Motion.Jogging.MechanicalUnit);

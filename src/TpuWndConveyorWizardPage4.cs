@@ -102,10 +102,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 			{
 				if (InvokeRequired)
 				{
-					EventHandler<TpuButton, TpuKeyEventArgs> d = new EventHandler<TpuButton, TpuKeyEventArgs>(btnModPos_OnEnter);
 					// Button events may arrive off the UI thread; the handler re-posts itself so
 					// the grid and the Next button are only touched on the control's thread.
-					BeginInvoke(d, new object[] { sender, value });
+					BeginInvoke(new EventHandler<TpuButton, TpuKeyEventArgs>(btnModPos_OnEnter), new object[] { sender, value });
 					return;
 				}
 				MechanicalUnit mu = TpuController.GetController().Motion.GetMechanicalUnit(TpuController.GetController().Motion.Jogging.MechanicalUnit);
