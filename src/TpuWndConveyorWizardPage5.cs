@@ -194,7 +194,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
                 if (this._transformation != null)
                 {
                     // Angles come back in radians and are shown in degrees with one decimal.
-                    this._transformation.Rotation.ToEulerAgles(out rx, out ry, out rz);
+                    this._transformation.Rotation.ToEulerAngles(out rx, out ry, out rz);
                     (tpuPropertyGrid.Items[1].Children[0] as TpuPropertyItem).Value = DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(DRAVEVIO.Robotics.Paint.Math.Math.RadToDeg(rx), "F01") + "°";
                     (tpuPropertyGrid.Items[1].Children[1] as TpuPropertyItem).Value = DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(DRAVEVIO.Robotics.Paint.Math.Math.RadToDeg(ry), "F01") + "°";
                     (tpuPropertyGrid.Items[1].Children[2] as TpuPropertyItem).Value = DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(DRAVEVIO.Robotics.Paint.Math.Math.RadToDeg(rz), "F01") + "°";

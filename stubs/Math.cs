@@ -113,7 +113,7 @@ namespace DRAVEVIO.Robotics.Paint.Math
         }
 
         /// <summary>Euler angles in radians, Z-Y-X order: R = Rz * Ry * Rx.</summary>
-        public void ToEulerAgles(out double rx, out double ry, out double rz)
+        public void ToEulerAngles(out double rx, out double ry, out double rz)
         {
             rx = System.Math.Atan2(2 * (qw * qx + qy * qz), 1 - 2 * (qx * qx + qy * qy));
             double sinY = 2 * (qw * qy - qz * qx);

@@ -40,7 +40,7 @@ namespace Tests
             Transformation frame = WizardHelper.CalculateTransformation(p1, p1, p2, p2, p3, p3, false);
             AssertRotation(frame.Rotation, 0.7071, 0, 0, 0.7071);
             double rx, ry, rz;
-            frame.Rotation.ToEulerAgles(out rx, out ry, out rz);
+            frame.Rotation.ToEulerAngles(out rx, out ry, out rz);
             Assert.Equal(90, DRAVEVIO.Robotics.Paint.Math.Math.RadToDeg(rz), 6);
 
             IRC5Controller controller = Example.Program.CreateController();
@@ -72,7 +72,7 @@ namespace Tests
             AssertRotation(robotBase.Rotation, 0.7071, 0.7071, 0, 0);
             Assert.Equal(new[] { -200.0, -100, -50 }, new[] { robotBase.Translation.X, robotBase.Translation.Y, robotBase.Translation.Z });
             double rx, ry, rz;
-            robotBase.Rotation.ToEulerAgles(out rx, out ry, out rz);
+            robotBase.Rotation.ToEulerAngles(out rx, out ry, out rz);
             Assert.Equal(90, DRAVEVIO.Robotics.Paint.Math.Math.RadToDeg(rx), 6);
         }
 
