@@ -294,8 +294,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
 					if (popupNumPad.Tag != null)
 						iRow = (int)popupNumPad.Tag;
 
-					if (popupNumPad != null)
-						Activate(iRow, popupNumPad.Value);
+					Activate(iRow, popupNumPad.Value);
 				}
 
 			}
