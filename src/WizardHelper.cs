@@ -134,7 +134,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
                 DRAVEVIO.Robotics.Paint.Logging.Log.Msg(Log.Severity.Error, "WizardHelper::ApplyConfiguration, attributes == null");
                 return false;
             }
-            code = attributes.Set("base_frame_pos_x", DRAVEVIO.Robotics.Paint.Convert.Convert.ToString((double)(vector.X / 1000.0)));
+            code = attributes.Set("base_frame_pos_x", DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(vector.X / 1000.0));
             // Any result code other than 0x48000 counts as failure. The method stops at the first
             // failing attribute, so coordinates set before it keep their new values.
             if (code != 0x48000)
@@ -142,13 +142,13 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
                 DRAVEVIO.Robotics.Paint.Logging.Log.Msg(Log.Severity.Error, "WizardHelper::ApplyConfiguration, failed to set attribute 'base_frame_pos_x'");
                 return false;
             }
-            code = attributes.Set("base_frame_pos_y", DRAVEVIO.Robotics.Paint.Convert.Convert.ToString((double)(vector.Y / 1000.0)));
+            code = attributes.Set("base_frame_pos_y", DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(vector.Y / 1000.0));
             if (code != 0x48000)
             {
                 DRAVEVIO.Robotics.Paint.Logging.Log.Msg(Log.Severity.Error, "WizardHelper::ApplyConfiguration, failed to set attribute 'base_frame_pos_y'");
                 return false;
             }
-            code = attributes.Set("base_frame_pos_z", DRAVEVIO.Robotics.Paint.Convert.Convert.ToString((double)(vector.Z / 1000.0)));
+            code = attributes.Set("base_frame_pos_z", DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(vector.Z / 1000.0));
             if (code != 0x48000)
             {
                 DRAVEVIO.Robotics.Paint.Logging.Log.Msg(Log.Severity.Error, "WizardHelper::ApplyConfiguration, failed to set attribute 'base_frame_pos_z'");
@@ -156,9 +156,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.Conveyor
             }
             StringBuilder builder = new StringBuilder();
             builder.Append("WizardHelper::SetBaseFramePos::Set=");
-            builder.Append(" base_frame_pos_x = " + DRAVEVIO.Robotics.Paint.Convert.Convert.ToString((double)(vector.X / 1000.0)));
-            builder.Append(", base_frame_pos_y = " + DRAVEVIO.Robotics.Paint.Convert.Convert.ToString((double)(vector.Y / 1000.0)));
-            builder.Append(", base_frame_pos_z = " + DRAVEVIO.Robotics.Paint.Convert.Convert.ToString((double)(vector.Z / 1000.0)));
+            builder.Append(" base_frame_pos_x = " + DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(vector.X / 1000.0));
+            builder.Append(", base_frame_pos_y = " + DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(vector.Y / 1000.0));
+            builder.Append(", base_frame_pos_z = " + DRAVEVIO.Robotics.Paint.Convert.Convert.ToString(vector.Z / 1000.0));
             DRAVEVIO.Robotics.Paint.Logging.Log.Msg(Log.Severity.Information, builder.ToString());
             return true;
         }
